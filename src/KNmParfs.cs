@@ -40,8 +40,10 @@ namespace KNmParfsBD
 
         #region Implementation of IAppServer
         /// <summary>
-        /// Retries once after a reconnect on communication or timeout failure; a second failure
-        /// inside a catch block is not caught here and reaches the caller unwrapped.
+        /// Retries once after a reconnect on communication failure; a second failure inside a catch
+        /// block is not caught here and reaches the caller unwrapped. On a timeout the server may
+        /// already have applied the delta, so it reconnects and reports the inactivity message
+        /// without sending the delta again.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -57,8 +59,6 @@ namespace KNmParfsBD
             }
             catch (CommunicationException ex)
             {
-                // TimeoutException is not a CommunicationException, so both handlers need the same
-                // reconnect-and-retry body.
                 InicializaServer();
                 object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (data == null) ? DBNull.Value : data;
@@ -66,8 +66,7 @@ namespace KNmParfsBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (data == null) ? DBNull.Value : data;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -486,8 +485,9 @@ namespace KNmParfsBD
         }
 
         /// <summary>
-        /// Retries once after a reconnect on communication or timeout failure, so a statement whose
-        /// first attempt reached the server before the failure may be executed twice.
+        /// Retries once after a reconnect on communication failure. On a timeout the statement may
+        /// already have run on the server, so it reconnects and reports the inactivity message
+        /// without sending the statement again.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -515,11 +515,7 @@ namespace KNmParfsBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] arrDataIN = (object[])pDataIN;
-                object[] values;
-                int valor = com.EjecutarSQL(arrDataIN, out values, out pStError);
-                pDataOUT = values;
-                return valor;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -140,9 +140,14 @@ namespace KNmParfsBD.Tests
             object dataOut;
             string error;
             servidor.Reiniciar();
+            // Mono's channel reports the dropped session as a timeout: the statement may have run,
+            // so the session is rebuilt but the statement is not sent again.
+            COMException ex = Assert.Throws<COMException>(() => parfs.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+            Assert.Contains("ProgramLogin: {\"ana\", \"clave\"}", servidor.Log);
+            Assert.DoesNotContain("EjecutarSQL", servidor.Log);
             Assert.Equal(0, parfs.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "SELECT 1" }, dataOut);
-            Assert.Contains("ProgramLogin: {\"ana\", \"clave\"}", servidor.Log);
             servidor.Reiniciar();
             int recsOut;
             object param = "x";
@@ -150,9 +155,11 @@ namespace KNmParfsBD.Tests
             Assert.Equal("dsp: \"\" {\"x\"}", parfs.AS_GetRecords("dsp", -1, out recsOut, 0, "", ref param, ref ownerData));
             servidor.Reiniciar();
             int errorCount;
+            Assert.Throws<COMException>(() => parfs.AS_ApplyUpdates("dsp", "delta", 0, out errorCount, ref ownerData));
+            Assert.DoesNotContain("AS_ApplyUpdates", servidor.Log);
             Assert.Equal(DBNull.Value, parfs.AS_ApplyUpdates("dsp", "delta", 0, out errorCount, ref ownerData));
             servidor.Reiniciar();
-            COMException ex = Assert.Throws<COMException>(() => parfs.AS_DataRequest("dsp", DBNull.Value));
+            ex = Assert.Throws<COMException>(() => parfs.AS_DataRequest("dsp", DBNull.Value));
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
             parfs.Dispose();
             parfs = Conectar("ana", out login);
