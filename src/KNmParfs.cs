@@ -274,12 +274,14 @@ namespace KNmParfsBD
         #endregion
         /// <summary>
         /// Stores the values so InicializaServer can recreate the channel later. A channel already
-        /// in com is replaced without being closed.
+        /// in com is aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmParfsWCF>(valueA, valueB).Channel;
         }
 
