@@ -440,8 +440,7 @@ namespace KNmParfsBD
             try
             {
                 object[] arrDataIN = (object[])pDataIN;
-                int values = com.GenerarRMT(arrDataIN);
-                return values;
+                return com.GenerarRMT(arrDataIN);
             }
             catch (FaultException ex)
             {
