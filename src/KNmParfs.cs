@@ -83,7 +83,7 @@ namespace KNmParfsBD
             CommandText = (CommandText == null) ? "" : CommandText;
             Params = Params is DBNull ? "" : Params;
             object[] tmpParams;
-            tmpParams = Params is object[] && !(Params is DBNull) ? (object[])Params : new object[] { Params };
+            tmpParams = Params is object[] ? (object[])Params : new object[] { Params };
             try
             {
                 object data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
