@@ -299,9 +299,9 @@ namespace KNmParfsBD
             try
             {
                 g_data_in = p_data_in;
-                object[] arrF = (object[])p_data_in;
+                object[] arrDataIN = (object[])p_data_in;
                 object[] values;
-                int valor = com.ProgramLogin(arrF, out values, out p_txtError);
+                int valor = com.ProgramLogin(arrDataIN, out values, out p_txtError);
                 p_data_out = values;
                 return valor;
             }
