@@ -57,7 +57,7 @@ namespace KNmParfsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -96,14 +96,14 @@ namespace KNmParfsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return (data);
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
@@ -132,7 +132,7 @@ namespace KNmParfsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 // Only a communication failure reconnects and retries; a timeout is shown to the
                 // user as the inactivity message.
@@ -158,7 +158,7 @@ namespace KNmParfsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return (com.AS_GetProviderNames());
@@ -182,7 +182,7 @@ namespace KNmParfsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return (com.AS_GetParams(ProviderName, ref OwnerData));
@@ -206,7 +206,7 @@ namespace KNmParfsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return (com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData));
@@ -504,7 +504,7 @@ namespace KNmParfsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] arrDataIN = (object[])pDataIN;
